@@ -1,0 +1,10 @@
+namespace NorvoVo.ViewModels
+{
+    public enum RecordingState
+    {
+        Recording,
+        Pausing,
+        Paused,
+        Cancelling
+    }
+}

@@ -1,0 +1,7 @@
+namespace NorvoVo.ViewModels.Service
+{
+    public interface IDialogService
+    {
+        void ShowErrorDialog(string message);
+    }
+}

@@ -1,0 +1,10 @@
+namespace NorvoVo.Views
+{
+    public enum RecordingState
+    {
+        Recording,
+        Pausing,
+        Paused,
+        Cancelling
+    }
+}
