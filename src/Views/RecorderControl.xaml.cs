@@ -45,9 +45,9 @@ namespace NorvoVo.Views {
          );
         public static readonly DependencyProperty RecordingStateProperty = DependencyProperty.Register(
             "RecordingState",
-            typeof(RecordingState),
+            typeof(ViewModels.RecordingState),
             typeof(RecorderControl),
-            new PropertyMetadata(RecordingState.Recording, RecordingStateChanged)
+            new PropertyMetadata(ViewModels.RecordingState.Recording, RecordingStateChanged)
         );
 
         // Utility event to handle routed events
@@ -88,8 +88,8 @@ namespace NorvoVo.Views {
             // We use UpdateProgressBar to update value
         }
 
-        public RecordingState RecordingState {
-            get { return (RecordingState)this.GetValue(RecordingStateProperty); }
+        public ViewModels.RecordingState RecordingState {
+            get { return (ViewModels.RecordingState)this.GetValue(RecordingStateProperty); }
             set { this.SetValue(RecordingStateProperty, value); }
         }
         private static void RecordingStateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
@@ -129,22 +129,22 @@ namespace NorvoVo.Views {
             RecordingProgressBar.Value = Math.Min(100, 100 * ElapsedTime.TotalSeconds / MaxRecordingTime.TotalSeconds);
         }
         private void ApplyRecordingState() {
-            if (RecordingState == RecordingState.Recording) {
+            if (RecordingState == ViewModels.RecordingState.Recording) {
                 CancelButton.IsEnabled = false;
                 PauseButton.IsEnabled = true;
                 PauseButton.Visibility = Visibility.Visible;
                 ResumeButton.Visibility = Visibility.Hidden;
-            } else if (RecordingState == RecordingState.Pausing) {
+            } else if (RecordingState == ViewModels.RecordingState.Pausing) {
                 CancelButton.IsEnabled = true;
                 PauseButton.IsEnabled = false;
                 PauseButton.Visibility = Visibility.Visible;
                 ResumeButton.Visibility = Visibility.Hidden;
-            } else if (RecordingState == RecordingState.Paused) {
+            } else if (RecordingState == ViewModels.RecordingState.Paused) {
                 CancelButton.IsEnabled = true;
                 PauseButton.IsEnabled = true;
                 PauseButton.Visibility = Visibility.Hidden;
                 ResumeButton.Visibility = Visibility.Visible;
-            } else if (RecordingState == RecordingState.Cancelling) {
+            } else if (RecordingState == ViewModels.RecordingState.Cancelling) {
                 CancelButton.IsEnabled = false;
                 PauseButton.IsEnabled = false;
                 CheckButton.IsEnabled = false;

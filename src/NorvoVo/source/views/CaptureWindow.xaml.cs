@@ -168,6 +168,7 @@ namespace NorvoVo.Views
             {
                 this.RecorderControl.Opacity = 0.5;
             }
+            this.RecorderControl.Visibility = Visibility.Visible;
         }
 
         /// <summary>
@@ -179,6 +180,7 @@ namespace NorvoVo.Views
             double top = DeviceToDipY(area.Y + area.Height / 2) - UploadingProgressBar.ActualHeight / 2 - Top;
             Canvas.SetLeft(UploadingProgressBar, left);
             Canvas.SetTop(UploadingProgressBar, top);
+            UploadingProgressBar.Visibility = Visibility.Visible;
         }
 
     }
