@@ -77,7 +77,6 @@ namespace NorvoVo.Tests
     public class FakeVersionChecker : WindowsVersionChecker
     {
         public bool MediaFeaturePackMissing;
-        public override bool IsWin7() { return false; }
         public override bool IsMediaFeaturePackMissing() { return MediaFeaturePackMissing; }
     }
 

@@ -51,6 +51,7 @@ namespace NorvoVo.Tests
                 }
                 using (var bitmap = new Bitmap(40, 30))
                 {
+                    // The form belongs to this thread: wait here rather than resume elsewhere.
                     new ScreenCapturer().CaptureScreenAsync(new CaptureArea(60, 70, 40, 30, new Scale(1, 1)), bitmap, false).Wait();
                     Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(0, 0).ToArgb());
                     Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(39, 29).ToArgb());
