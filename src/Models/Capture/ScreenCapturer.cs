@@ -49,13 +49,13 @@ namespace NorvoVo.Views.Capture
                             {
                                 IntPtr hdc = cg.GetHdc();
                                 //copy lower half of the mask (SRCCOPY)
-                                Win32Api.BitBlt(hdc, 0, 0, 32, 32, hMemDC, 0, 32, 0x00CC0020u);
+                                Win32Api.BitBlt(hdc, 0, 0, cursor.Width, cursor.Width, hMemDC, 0, cursor.Width, 0x00CC0020u);
                                 //combine upper half of the mask (SRCINVERT)
-                                Win32Api.BitBlt(hdc, 0, 0, 32, 32, hMemDC, 0, 0, 0x00660046u);
+                                Win32Api.BitBlt(hdc, 0, 0, cursor.Width, cursor.Width, hMemDC, 0, 0, 0x00660046u);
                                 cg.ReleaseHdc(hdc);
                             }
 
-                            Win32Api.DeleteDC(Win32Api.SelectObject(hMemDC, hHost));
+                            Win32Api.DeleteObject(Win32Api.SelectObject(hMemDC, hHost));
                             Win32Api.DeleteDC(hMemDC);
                             dg.ReleaseHdc(dgHDC);
                             sourceBmp.MakeTransparent(Color.White);
@@ -67,7 +67,10 @@ namespace NorvoVo.Views.Capture
                             g.ReleaseHdc();
                         }
                     }
+                    Win32Api.DeleteObject(iconInfo.hbmMask);
+                    Win32Api.DeleteObject(iconInfo.hbmColor);
                 }
+                Win32Api.DestroyIcon(icon);
             }
             return g;
         }

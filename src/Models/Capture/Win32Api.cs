@@ -47,6 +47,9 @@ namespace NorvoVo.Models.Capture
         public static extern bool DrawIcon(IntPtr hDC, int x, int y, IntPtr hIcon);
 
         [DllImport("user32.dll")]
+        public static extern bool DestroyIcon(IntPtr hIcon);
+
+        [DllImport("user32.dll")]
         public static extern IntPtr GetDesktopWindow();
 
         [DllImport("gdi32.dll")]
@@ -57,6 +60,9 @@ namespace NorvoVo.Models.Capture
 
         [DllImport("gdi32.dll")]
         public static extern bool DeleteDC(IntPtr hdc);
+
+        [DllImport("gdi32.dll")]
+        public static extern bool DeleteObject(IntPtr ho);
 
         [DllImport("gdi32.dll")]
         public static extern bool BitBlt(IntPtr hdc, int x, int y, int cx, int cy, IntPtr hdcSrc, int x1, int y1, uint rop);
