@@ -1,10 +1,10 @@
 using System;
 using System.IO;
 using System.Windows;
+using NorvoVo.Models.Capture;
 using NorvoVo.Utils;
 using NorvoVo.ViewModels;
 using NorvoVo.Views;
-using NorvoVo.Views.Capture;
 using NorvoVo.Views.Service;
 using Velretra.NorvoVo.Model.Misc;
 

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Windows.Forms;
 using NorvoVo.Models;
 using NorvoVo.Models.Capture;
-using NorvoVo.Views.Capture;
 using Xunit;
 
 namespace NorvoVo.Tests

@@ -1,11 +1,10 @@
 using System.Threading.Tasks;
 using System.Drawing;
-using NorvoVo.Models.Capture;
 using System;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 
-namespace NorvoVo.Views.Capture
+namespace NorvoVo.Models.Capture
 {
     public class ScreenCapturer : IScreenCapturer
     {
