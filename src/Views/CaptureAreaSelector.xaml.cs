@@ -123,8 +123,8 @@ namespace NorvoVo.Views
             _beginPoint = pos;
             _endPoint = pos;
 
-            Canvas.SetLeft(OutskartBorder, pos.X - (GrayBorder.BorderThickness.Bottom + WhiteBorder.BorderThickness.Bottom + OutskartBorder.BorderThickness.Bottom));
-            Canvas.SetTop(OutskartBorder, pos.Y - (GrayBorder.BorderThickness.Bottom + WhiteBorder.BorderThickness.Bottom + OutskartBorder.BorderThickness.Bottom));
+            Canvas.SetLeft(OutskirtBorder, pos.X - (GrayBorder.BorderThickness.Bottom + WhiteBorder.BorderThickness.Bottom + OutskirtBorder.BorderThickness.Bottom));
+            Canvas.SetTop(OutskirtBorder, pos.Y - (GrayBorder.BorderThickness.Bottom + WhiteBorder.BorderThickness.Bottom + OutskirtBorder.BorderThickness.Bottom));
             CaptureBox.Width = 1;
             CaptureBox.Height = 1;
             ((UIElement)sender).CaptureMouse();
@@ -144,8 +144,8 @@ namespace NorvoVo.Views
             Point leftTop = new Point(Math.Min(_beginPoint.X, _endPoint.X), Math.Min(_beginPoint.Y, _endPoint.Y));
             Point rightBottom = new Point(Math.Max(_beginPoint.X, _endPoint.X), Math.Max(_beginPoint.Y, _endPoint.Y));
 
-            Canvas.SetLeft(OutskartBorder, leftTop.X - (GrayBorder.BorderThickness.Bottom + WhiteBorder.BorderThickness.Bottom + OutskartBorder.BorderThickness.Bottom));
-            Canvas.SetTop(OutskartBorder, leftTop.Y - (GrayBorder.BorderThickness.Bottom + WhiteBorder.BorderThickness.Bottom + OutskartBorder.BorderThickness.Bottom));
+            Canvas.SetLeft(OutskirtBorder, leftTop.X - (GrayBorder.BorderThickness.Bottom + WhiteBorder.BorderThickness.Bottom + OutskirtBorder.BorderThickness.Bottom));
+            Canvas.SetTop(OutskirtBorder, leftTop.Y - (GrayBorder.BorderThickness.Bottom + WhiteBorder.BorderThickness.Bottom + OutskirtBorder.BorderThickness.Bottom));
             CaptureBox.Width = rightBottom.X - leftTop.X;
             CaptureBox.Height = rightBottom.Y - leftTop.Y;
             Canvas.SetLeft(CaptureSizeLabel, rightBottom.X);
@@ -169,8 +169,8 @@ namespace NorvoVo.Views
                 MainCanvas.Cursor = Cursors.Arrow;
                 CaptureSizeLabel.Visibility = Visibility.Collapsed;
                 MainCanvas.Background = Brushes.Transparent;
-                OutskartBorder.BorderBrush = Brushes.Transparent;
-                OutskartBorder.Opacity = 0.5;
+                OutskirtBorder.BorderBrush = Brushes.Transparent;
+                OutskirtBorder.Opacity = 0.5;
                 CaptureBox.Visibility = Visibility.Hidden;
 
                 Point leftTop = new Point(Math.Min(_beginPoint.X, _endPoint.X), Math.Min(_beginPoint.Y, _endPoint.Y));

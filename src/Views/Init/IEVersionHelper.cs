@@ -38,10 +38,10 @@ namespace NorvoVo.Views.Init
         {
             get
             {
-                var ieVesion = InternetExplorerVersion;
-                if (!String.IsNullOrWhiteSpace(ieVesion))
+                var ieVersion = InternetExplorerVersion;
+                if (!String.IsNullOrWhiteSpace(ieVersion))
                 {
-                    var parse = ieVesion.Split('.');
+                    var parse = ieVersion.Split('.');
                     int ver;
                     if (parse.Length > 0 && int.TryParse(parse[0], out ver))
                     {
