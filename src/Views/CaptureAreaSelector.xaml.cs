@@ -139,7 +139,7 @@ namespace NorvoVo.Views
                 return;
 
 
-            Point pos = e.GetPosition((IInputElement)this);
+            Point pos = e.GetPosition(this);
             _endPoint = pos;
             Point leftTop = new Point(Math.Min(_beginPoint.X, _endPoint.X), Math.Min(_beginPoint.Y, _endPoint.Y));
             Point rightBottom = new Point(Math.Max(_beginPoint.X, _endPoint.X), Math.Max(_beginPoint.Y, _endPoint.Y));
