@@ -176,11 +176,11 @@ namespace NorvoVo.Views
         /// </summary>
         public void PlaceProgressBar(CaptureArea area)
         {
-            double left = DeviceToDipX(area.X + area.Width / 2) - UploadingProgressBar.ActualWidth / 2 - Left;
-            double top = DeviceToDipY(area.Y + area.Height / 2) - UploadingProgressBar.ActualHeight / 2 - Top;
-            Canvas.SetLeft(UploadingProgressBar, left);
-            Canvas.SetTop(UploadingProgressBar, top);
-            UploadingProgressBar.Visibility = Visibility.Visible;
+            double left = DeviceToDipX(area.X + area.Width / 2) - SavingProgressBar.ActualWidth / 2 - Left;
+            double top = DeviceToDipY(area.Y + area.Height / 2) - SavingProgressBar.ActualHeight / 2 - Top;
+            Canvas.SetLeft(SavingProgressBar, left);
+            Canvas.SetTop(SavingProgressBar, top);
+            SavingProgressBar.Visibility = Visibility.Visible;
         }
 
     }
