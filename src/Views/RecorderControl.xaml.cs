@@ -79,7 +79,6 @@ namespace NorvoVo.Views {
             control.UpdateRecordingTimeText();
         }
 
-        // Add a progress bar to indicate a max recording time
         public TimeSpan MaxRecordingTime {
             get { return (TimeSpan)this.GetValue(MaxRecordingTimeProperty); }
             set { this.SetValue(MaxRecordingTimeProperty, value); }
